@@ -1,0 +1,8 @@
+namespace synoVio.Interfaces {
+	/// <summary>
+	/// Implementers reset their held state so that the object can be reused.
+	/// </summary>
+	internal interface IClearable {
+		void Clear();
+	}
+}
