@@ -89,6 +89,16 @@ namespace synoVio
             mainWindow.Topmost = false;
         }
 
+        /// <summary>
+        /// A normal exit stops the activity checker and ends the API session.
+        /// </summary>
+        protected override void OnExit(ExitEventArgs e)
+        {
+            OnExit();
+            (MainWindow?.DataContext as eViewModelMain)?.Dispose();
+            base.OnExit(e);
+        }
+
         private void OnExit()
         {
             AppDomain.CurrentDomain.UnhandledException -= OnUnhandledException;

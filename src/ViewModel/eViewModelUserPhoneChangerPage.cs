@@ -6,7 +6,6 @@ using synoVio.Enums;
 using xLocalization;
 using synoVio.Utils;
 using synoVio.Utils;
-using synoVio.ViewModel.Pages.UserStatisticsPage;
 using System.Windows.Input;
 
 #if TEST_RESTRICTION
