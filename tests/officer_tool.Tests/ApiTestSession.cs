@@ -1,8 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using synoVio.Enums;
 using synoVio.OfficerAPI;
 using Xunit;
 
@@ -35,6 +37,22 @@ namespace officer_tool.Tests
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             Api = eOfficerAPIControl.GetInstance();
         }
+
+        /// <summary>
+        /// Logs in and waits for the result.
+        /// </summary>
+        internal eLoginResult LogIn(eAppUserType _userType, string _password, string _keysFolder = null)
+        {
+            eLoginResult? result = null;
+            OnLogInHandler handler = (type, r, end) => result = r;
+            Api.OnLogIn += handler;
+            Assert.True(Api.LogIn(Ansi(Service), Ansi(_keysFolder ?? KeysFolder), _userType, Ansi(_password)));
+            Assert.True(Pump(() => result != null));
+            Api.OnLogIn -= handler;
+            return result.Value;
+        }
+
+        internal static byte[] Ansi(string _text) => Encoding.Default.GetBytes(_text);
 
         /// <summary>
         /// Runs the posted callbacks until the condition holds; false after the timeout.
