@@ -5,14 +5,21 @@ namespace synoVio.Views.Auxiliary
 {
     /// <summary>
     /// Lets a PasswordBox's text be bound: what is typed reaches the bound property, and the box
-    /// empties when the property is emptied. The box starts listening at the bound value's first
-    /// arrival; the pages' passwords start as null, which differs from the default.
+    /// empties when the property is emptied. Every box passes its text on from the start, whatever
+    /// value (null, empty or text) the bound property holds when the view is built.
     /// </summary>
     public static class ePasswordBoxHelper
     {
         public static readonly DependencyProperty PasswordProperty = DependencyProperty.RegisterAttached(
             "Password", typeof(string), typeof(ePasswordBoxHelper),
             new FrameworkPropertyMetadata(string.Empty, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnPasswordPropertyChanged));
+
+        static ePasswordBoxHelper()
+        {
+            // A class handler reaches every box, also one whose bound value never differed from
+            // the default, so never called OnPasswordPropertyChanged.
+            EventManager.RegisterClassHandler(typeof(PasswordBox), PasswordBox.PasswordChangedEvent, new RoutedEventHandler(OnPasswordChanged));
+        }
 
         public static string GetPassword(DependencyObject _box) => (string)_box.GetValue(PasswordProperty);
 
@@ -21,13 +28,11 @@ namespace synoVio.Views.Auxiliary
         private static void OnPasswordPropertyChanged(DependencyObject _sender, DependencyPropertyChangedEventArgs _args)
         {
             PasswordBox box = (PasswordBox)_sender;
-            box.PasswordChanged -= OnPasswordChanged;
             string value = (string)_args.NewValue ?? string.Empty;
             if (box.Password != value)
             {
                 box.Password = value;
             }
-            box.PasswordChanged += OnPasswordChanged;
         }
 
         private static void OnPasswordChanged(object _sender, RoutedEventArgs _args)
