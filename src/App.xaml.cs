@@ -15,6 +15,7 @@ namespace synoVio
         private EventWaitHandle eventWaitHandle;
         private Mutex mutexObj;
         private eActivityChecker activityChecker;
+        private eViewModelMain viewModelMain;
 
         protected override void OnStartup(StartupEventArgs e)
         {
@@ -35,6 +36,7 @@ namespace synoVio
                 StartLocalizationSerice();
                 MainWindow mainWindow = new MainWindow();
                 eViewModelMain vm = new eViewModelMain(mainWindow.Resources);
+                viewModelMain = vm;
                 mainWindow.DataContext = vm;
                 var localizaionService = eLocalizationService.GetInstance();
                 // Each language change pushes new texts into the view model.
@@ -90,12 +92,13 @@ namespace synoVio
         }
 
         /// <summary>
-        /// A normal exit stops the activity checker and ends the API session.
+        /// A normal exit stops the activity checker and ends the API session. The view model is
+        /// the one OnStartup kept: by now the closed window has cleared MainWindow.
         /// </summary>
         protected override void OnExit(ExitEventArgs e)
         {
             OnExit();
-            (MainWindow?.DataContext as eViewModelMain)?.Dispose();
+            viewModelMain?.Dispose();
             base.OnExit(e);
         }
 
