@@ -11,6 +11,9 @@ namespace synoVio.Services
     internal class eActivityChecker : IService
     {
         private static eActivityChecker instance;
+        // The UI thread's input manager, kept so that Stop unhooks from any thread: read on a
+        // thread that is not the UI (STA) thread, InputManager.Current throws.
+        private InputManager inputManager;
 
         internal static eActivityChecker GetInstance()
         {
@@ -19,13 +22,17 @@ namespace synoVio.Services
 
         public void Start()
         {
-            InputManager.Current.PostProcessInput -= OnPostProcessInput;
-            InputManager.Current.PostProcessInput += OnPostProcessInput;
+            Stop();
+            inputManager = InputManager.Current;
+            inputManager.PostProcessInput += OnPostProcessInput;
         }
 
         public void Stop()
         {
-            InputManager.Current.PostProcessInput -= OnPostProcessInput;
+            if (inputManager != null)
+            {
+                inputManager.PostProcessInput -= OnPostProcessInput;
+            }
         }
 
         private void OnPostProcessInput(object _sender, ProcessInputEventArgs _args)
