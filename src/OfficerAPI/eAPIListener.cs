@@ -19,33 +19,49 @@ namespace synoVio.OfficerAPI
     /// Each API delegate is called from native code with the Cdecl convention and the parameter
     /// layout of the library, so any signature change breaks the marshalling.
     /// </summary>
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnConnectionHandler(eConnectionState _result);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnLogInHandler(eAppUserType _userType, eLoginResult _result, ulong _utcTimeSessionEnd);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnSessionTimeExpiredHandler();
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnSessionTimeEndChangedHandler(ulong _utcTimeSessionEnd);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnSessionKickHandler(string _address);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnOfficerPasswordChangeHandler(eOfficerPasswordChangeResult _result);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnAdminPasswordChangeHandler(eAdminPasswordChangeResult _result);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnAPIUserPasswordChangeHandler(eUserPasswordChangeResult _result, int _requestId);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnAPIExternalUserPhoneNumberChangedHandler(eExternalUserPhoneNumberChangeResult _result, int _requestId);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnMaxDevicesForAllUsersChangedHandler(eMaxDevicesForAllUsersChangeResult _result);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnAPIMaxDevicesPerUserChangedHandler(eMaxDevicesForUserChangeResult _result, int _requestId);
     /// <summary>
     /// The user data pointer refers to native memory for an eUserData; read it during the callback,
     /// because the shown code gives no later lifetime.
     /// </summary>
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnAPIUserInfoGotHandler(eUserInfoLoadResult _result, int _requestId, System.IntPtr _userData);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnUserDeviceLoginPermissionSetHandler(eUserDeviceLoginPermissionSetResult _result, int _requestId);
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnAPIDeviceDeleteResultHandler(eUserDeviceDeleteResult _result, int _requestId);
     /// <summary>
     /// The total size comes as a native-width pointer, and the flag is a one byte bool. The event
     /// list is a chain of eEventList nodes joined by next pointers.
     /// </summary>
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnAPIUsersStatisticsGotHandler(eUsersEventsLoadResult _result, int _requestId, System.IntPtr _totalEventsSize, [MarshalAs(UnmanagedType.I1)] bool _isLast, System.IntPtr _eventList);
     /// <summary>
     /// SizeParamIndex 3 takes the array length from _valueCount, which is the fourth parameter, so
     /// these two parameters must stay in this order.
     /// </summary>
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnAPIUsersRegisteredReceivedHandler(eUsersRegisteredResult _result, int _requestId, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPArray, ArraySubType = System.Runtime.InteropServices.UnmanagedType.LPStr, SizeParamIndex = 3)] string[] _emails, int _valueCount);
 
     /// <summary>
