@@ -193,7 +193,8 @@ namespace synoVio.ViewModel
 
         private void RefreshMaxDevice(eMaxDevicesForAllUsersChangeResult _result)
         {
-            // Results with no case here leave ResultText as it was.
+            // Results with no case of their own get the general error text, so an earlier
+            // message is not shown again for them.
             string uid = null;
 
             switch (_result)
@@ -211,6 +212,11 @@ namespace synoVio.ViewModel
                 case eMaxDevicesForAllUsersChangeResult.SUCCESS:
                 {
                     uid = eUid.OFFICER_API__MAX_DEVICES_FOR_USER_CHANGE_RESULT__SUCCESS;
+                    break;
+                }
+                default:
+                {
+                    uid = eUid.COMMON_API_AN_ERROR_HAS_OCCURED;
                     break;
                 }
             }

@@ -204,11 +204,16 @@ namespace synoVio.ViewModel
                     uid = eUid.OFFICER_API__MAX_DEVICES_FOR_USER_CHANGE_RESULT__SUCCESS;
                     break;
                 }
+                default:
+                {
+                    uid = eUid.COMMON_API_AN_ERROR_HAS_OCCURED;
+                    break;
+                }
             }
 
             if (uid != null)
             {
-                // Results that are not listed leave the previous text as it was.
+                // Results that are not listed get the general error text.
                 ResultText = eLocalizationService.GetInstance().GetValueById(uid);
             }
         }
