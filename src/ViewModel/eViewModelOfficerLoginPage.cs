@@ -825,6 +825,7 @@ namespace synoVio.ViewModel
         private void OnIrrecoverableDisconnect()
         {
             LoginEnumType = eLoginStatusEnum.LOGGED_OUT;
+            ButtonCancelType = eButtonOfficerLoginCancelEnum.CANCEL;
             ConnectionEnumType = eConnectionState.DISCONNECTED;
             IsLoginViewEnable = true;
         }
