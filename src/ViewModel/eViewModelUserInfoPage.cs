@@ -126,7 +126,7 @@ namespace synoVio.ViewModel
         /// </summary>
         private eViewModelUser GetUser(string _email)
         {
-            return UserList.FirstOrDefault(i => i.User.Email == _email)?.User;
+            return UserList?.FirstOrDefault(i => i.User.Email == _email)?.User;
         }
         private eViewModelUserDevice GetDevice(string _email, string _deviceInfo)
         {
@@ -147,7 +147,7 @@ namespace synoVio.ViewModel
         /// </summary>
         private void OnUserInfoGotResult(eUserInfoLoadResult _result, string _email, eViewModelUser _data)
         {
-            eViewModelUserRow _userRow = UserList.FirstOrDefault(i => i.User.Email == _email);
+            eViewModelUserRow _userRow = UserList?.FirstOrDefault(i => i.User.Email == _email);
 
             if ((_userRow != null) && (_userRow.User.LoadDataState == eUserInfoLoadState.LOADING))
             {
@@ -172,7 +172,7 @@ namespace synoVio.ViewModel
         /// </summary>
         private void OnUserDeviceDelete(eUserDeviceDeleteResult _result, string _email, string _deviceInfo)
         {
-            eViewModelUserRow _userRow = UserList.FirstOrDefault(i => i.User.Email == _email);
+            eViewModelUserRow _userRow = UserList?.FirstOrDefault(i => i.User.Email == _email);
 
             if (_userRow == null)
                 return;
@@ -353,14 +353,15 @@ namespace synoVio.ViewModel
 
         #region Data changing
         /// <summary>
-        /// The text stays empty while there is no selected device or its request is still in
-        /// flight. Reasons without a case here also give an empty text.
+        /// The text stays empty while there is no shown account or the selected device's request is
+        /// still in flight; a deleted device leaves no selection and still gets its text. Reasons
+        /// without a case here also give an empty text.
         /// </summary>
         private void RefreshDeviceStateChangedResult()
         {
             string _uid = null;
 
-            if ((CurrentUser != null) && (CurrentUser.SelectedDevice != null) && (CurrentUser.SelectedDevice.Device.DeviceStateProcessing != eDeviceStateProcessing.PROCESSING))
+            if ((CurrentUser != null) && (CurrentUser.SelectedDevice?.Device.DeviceStateProcessing != eDeviceStateProcessing.PROCESSING))
             {
                 switch (DeviceStateChangedResult)
                 {
