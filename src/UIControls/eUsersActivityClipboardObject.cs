@@ -56,7 +56,7 @@ namespace synoVio.UIControls
 
         public object GetData(Type format)
         {
-            if (format == typeof(IEnumerable<string>))
+            if (format == typeof(IEnumerable<eViewModelEvent>))
             {
                 return GetData("OT_USER_STATISTIC");
             }

@@ -227,23 +227,24 @@ namespace synoVio.ViewModel
         //---------------------------------------------------------------------------
         public void CancelResultToken()
         {
-            // This cancels only the most recent source. A source replaced in HideResultAfterTime
-            // is not cancelled or disposed.
+            // This cancels the most recent source; HideResultAfterTime cancels the one it
+            // replaces, so no earlier hide is left pending.
             tokenSource?.Cancel();
         }
         //---------------------------------------------------------------------------
         public void HideResultAfterTime()
         {
-            // A new source is created for each delay, so a cancel from CancelResultToken only
-            // stops the latest hide.
+            // The pending hide, if any, is cancelled, and a new source is created for this delay.
+            CancelResultToken();
             tokenSource = new System.Threading.CancellationTokenSource();
+            System.Threading.CancellationToken token = tokenSource.Token;
             // The hide runs on a thread-pool thread, so ResultTextVisibility is set and its change
             // raised off the UI thread.
             Task.Run(async () =>
             {
                 // The delay is 2000 ms. A cancellation throws here and skips the hide, and that
                 // exception stays inside the unobserved task.
-                await Task.Delay(2000, tokenSource.Token);
+                await Task.Delay(2000, token);
                 ResultTextVisibility = Visibility.Collapsed;
             });
         }

@@ -58,7 +58,7 @@ namespace synoVio.ViewModel
                         // Clears earlier errors before a new folder is picked, so an old error
                         // brush does not linger after a cancelled dialog.
                         ClearState();
-                        var dialog = new System.Windows.Forms.FolderBrowserDialog();
+                        using var dialog = new System.Windows.Forms.FolderBrowserDialog();
                         if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
                             // Setting FolderPath calls ClearState again; the length check below
