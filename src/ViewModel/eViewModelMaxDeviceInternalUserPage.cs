@@ -6,7 +6,6 @@ using synoVio;
 using synoVio.Enums;
 using synoVio.OfficerAPI;
 using synoVio.Utils;
-using synoVio.Utils;
 
 namespace synoVio.ViewModel
 {

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using synoVio.Enums;
 using synoVio.Utils;
 using synoVio.ViewModel;
-using synoVio.Utils;
 
 namespace synoVio.ViewModel
 {

@@ -4,7 +4,6 @@ using xLocalization;
 using synoVio;
 using synoVio.Enums;
 using synoVio.Utils;
-using synoVio.Utils;
 
 namespace synoVio.ViewModel
 {

@@ -15,7 +15,6 @@ using synoVio.Test.OfficerAPI;
 using synoVio.OfficerAPI;
 #endif
 using synoVio.Utils;
-using synoVio.Utils;
 using System.Windows;
 using System.Windows.Input;
 using officer_tool;

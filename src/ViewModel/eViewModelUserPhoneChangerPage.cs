@@ -5,7 +5,6 @@ using synoVio;
 using synoVio.Enums;
 using xLocalization;
 using synoVio.Utils;
-using synoVio.Utils;
 using System.Windows.Input;
 
 #if TEST_RESTRICTION
