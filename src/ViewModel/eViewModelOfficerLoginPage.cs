@@ -675,77 +675,77 @@ namespace synoVio.ViewModel
 
         private void RefreshConnectionStatusText()
         {
-            string eUid = null;
+            string uid = null;
             switch (ConnectionEnumType)
             {
                 case eConnectionState.CONNECTED:
-                    eUid = synoVio.eUid.OFFICER_API__CONNECTION_STATE__CONNECTED;
+                    uid = synoVio.eUid.OFFICER_API__CONNECTION_STATE__CONNECTED;
                     break;
 
                 case eConnectionState.CONNECTING:
-                    eUid = synoVio.eUid.OFFICER_API__CONNECTION_STATE__CONNECTING;
+                    uid = synoVio.eUid.OFFICER_API__CONNECTION_STATE__CONNECTING;
                     break;
 
                 case eConnectionState.CRYPTOCHANNEL_CREATING:
-                    eUid = synoVio.eUid.OFFICER_API__CONNECTION_STATE__CRYPTOCHANNEL_CREATING;
+                    uid = synoVio.eUid.OFFICER_API__CONNECTION_STATE__CRYPTOCHANNEL_CREATING;
                     break;
 
                 case eConnectionState.CRYPTOCHANNEL_ESTABLISHED:
-                    eUid = synoVio.eUid.OFFICER_API__CONNECTION_STATE__CRYPTOCHANNEL_ESTABLISHED;
+                    uid = synoVio.eUid.OFFICER_API__CONNECTION_STATE__CRYPTOCHANNEL_ESTABLISHED;
                     break;
                 case eConnectionState.DISCONNECTED:
-                    eUid = synoVio.eUid.OFFICER_API__CONNECTION_STATE__DISCONNECTED;
+                    uid = synoVio.eUid.OFFICER_API__CONNECTION_STATE__DISCONNECTED;
                     break;
             }
 
             // Enum values without a case, such as AUTHORIZATION, leave the last connection text in
             // place.
-            if (eUid != null)
+            if (uid != null)
             {
-                ConnectionStatus = xLocalization.eLocalizationService.GetInstance().GetValueById(eUid);
+                ConnectionStatus = xLocalization.eLocalizationService.GetInstance().GetValueById(uid);
             }
         }
 
         private void RefreshFolderErrorText()
         {
-            string eUid = null;
+            string uid = null;
             switch (FolderErrorType)
             {
                 case eFolderErrorEnum.INVALID_PATH:
-                    eUid = synoVio.eUid.INVALID_PATH;
+                    uid = synoVio.eUid.INVALID_PATH;
                     break;
 
                 case eFolderErrorEnum.FILE_INVALID:
-                    eUid = synoVio.eUid.OFFICER_API__LOGIN_RESULT__FAIL_KEYS_FILE_INVALID;
+                    uid = synoVio.eUid.OFFICER_API__LOGIN_RESULT__FAIL_KEYS_FILE_INVALID;
                     break;
 
                 case eFolderErrorEnum.KEYS_NOT_FOUND:
-                    eUid = synoVio.eUid.OFFICER_API__LOGIN_RESULT__FAIL_KEYS_FILE_NOT_FOUND;
+                    uid = synoVio.eUid.OFFICER_API__LOGIN_RESULT__FAIL_KEYS_FILE_NOT_FOUND;
                     break;
             }
 
-            if (eUid != null)
+            if (uid != null)
             {
-                FolderErrorText = xLocalization.eLocalizationService.GetInstance().GetValueById(eUid);
+                FolderErrorText = xLocalization.eLocalizationService.GetInstance().GetValueById(uid);
             }
         }
 
         private void RefreshButtonCancelText()
         {
-            string eUid = null;
+            string uid = null;
             switch (ButtonCancelType)
             {
                 case eButtonOfficerLoginCancelEnum.CANCEL:
-                    eUid = synoVio.eUid.CANCEL_BUTTON;
+                    uid = synoVio.eUid.CANCEL_BUTTON;
                     break;
                 case eButtonOfficerLoginCancelEnum.LOG_OUT:
-                    eUid = synoVio.eUid.LOG_OUT_BUTTON;
+                    uid = synoVio.eUid.LOG_OUT_BUTTON;
                     break;
             }
 
-            if (eUid != null)
+            if (uid != null)
             {
-                ButtonCancelText = xLocalization.eLocalizationService.GetInstance().GetValueById(eUid);
+                ButtonCancelText = xLocalization.eLocalizationService.GetInstance().GetValueById(uid);
             }
         }
 
