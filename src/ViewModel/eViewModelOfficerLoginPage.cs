@@ -663,8 +663,7 @@ namespace synoVio.ViewModel
 
         private void RefreshResultText()
         {
-            eLoginResult type = LoginResultType;
-            switch (type)
+            switch (LoginResultType)
             {
                 case eLoginResult.FAIL_SERVICE_TEMPORARY_NOT_VALID:
                     ResultText = xLocalization.eLocalizationService.GetInstance().GetValueById(synoVio.eUid.API_FAIL_SERVICE_TEMPORARY_NOT_VALID);
@@ -752,8 +751,7 @@ namespace synoVio.ViewModel
         private void RefreshLogInStatusText()
         {
             xLocalization.eLocalizationService instance = xLocalization.eLocalizationService.GetInstance();
-            eLoginStatusEnum currentLoginState = LoginEnumType;
-            switch (currentLoginState)
+            switch (LoginEnumType)
             {
                 case eLoginStatusEnum.LOGGED_OUT:
                     LogInStatus = instance.GetValueById(synoVio.eUid.OFFICER_API__LOGIN_RESULT__FAIL);
@@ -766,8 +764,7 @@ namespace synoVio.ViewModel
                 case eLoginStatusEnum.LOGGED_IN:
                     {
                         string logInResultTranslation = instance.GetValueById(synoVio.eUid.OFFICER_API__LOGIN_RESULT__SUCCESS);
-                        eAppUserType myUserType = UserTypeLoggedIn;
-                        switch (myUserType)
+                        switch (UserTypeLoggedIn)
                         {
                             case eAppUserType.OFFICER:
                                 LogInStatus = logInResultTranslation
