@@ -39,9 +39,9 @@ namespace synoVio.ViewModel
                     ClearState();
                     // uint parsing already rejects negative and non-numeric text, so only the
                     // upper bound of 100 needs a check; 0 through 100 are sent.
-                    if (uint.TryParse(MaxDeviceLimit, out uint uiPDL))
+                    if (uint.TryParse(MaxDeviceLimit, out uint uiMaxDeviceLimit))
                     {
-                        if (uiPDL < 0 || uiPDL > 100)
+                        if (uiMaxDeviceLimit < 0 || uiMaxDeviceLimit > 100)
                         {
                             MaxDeviceState = eStateSet.ERROR;
                             return;
@@ -53,7 +53,7 @@ namespace synoVio.ViewModel
                         return;
                     }
                     // Only reached for a parsed value within 0..100.
-                    OnRequestSetDeviceLimit(uiPDL);
+                    OnRequestSetDeviceLimit(uiMaxDeviceLimit);
                 }));
             }
         }
@@ -75,11 +75,11 @@ namespace synoVio.ViewModel
                     // it.
                     if (String.IsNullOrEmpty(value))
                     {
-                        SetPhoneNumberHintVisibility(true);
+                        SetMaxDeviceHintLimitVisibility(true);
                     }
                     else
                     {
-                        SetPhoneNumberHintVisibility(false);
+                        SetMaxDeviceHintLimitVisibility(false);
                     }
                     OnPropertyChanged(nameof(MaxDeviceLimit));
                 }
@@ -168,7 +168,7 @@ namespace synoVio.ViewModel
             return _userType == eAppUserType.OFFICER;
         }
 
-        public void SetPhoneNumberHintVisibility(bool _visible)
+        public void SetMaxDeviceHintLimitVisibility(bool _visible)
         {
             MaxDeviceHintLimitVisibility = _visible ? Visibility.Visible : Visibility.Hidden;
         }
