@@ -14,12 +14,8 @@ namespace synoVio.ViewModel
         private System.Windows.Input.ICommand setPassword;
         //------------------------------------------------------------------------------
         private Brush accountNameBrush;
-        /// <summary>
-        /// These two fields do not follow the naming pattern of the other fields, but they back
-        /// PasswordBrush and PasswordConfirmationBrush in the usual way.
-        /// </summary>
-        private Brush _PasswordBrush;
-        private Brush _PasswordConfirmationBrush;
+        private Brush passwordBrush;
+        private Brush passwordConfirmationBrush;
         //------------------------------------------------------------------------------
         private string password;
         //------------------------------------------------------------------------------
@@ -133,13 +129,13 @@ namespace synoVio.ViewModel
         {
             get
             {
-                return _PasswordBrush;
+                return passwordBrush;
             }
             private set
             {
-                if (value != _PasswordBrush)
+                if (value != passwordBrush)
                 {
-                    _PasswordBrush = value;
+                    passwordBrush = value;
                     OnPropertyChanged("PasswordBrush");
                 }
             }
@@ -150,13 +146,13 @@ namespace synoVio.ViewModel
         {
             get
             {
-                return _PasswordConfirmationBrush;
+                return passwordConfirmationBrush;
             }
             private set
             {
-                if (value != _PasswordConfirmationBrush)
+                if (value != passwordConfirmationBrush)
                 {
-                    _PasswordConfirmationBrush = value;
+                    passwordConfirmationBrush = value;
                     OnPropertyChanged("PasswordConfirmationBrush");
                 }
             }
