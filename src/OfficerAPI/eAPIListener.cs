@@ -43,7 +43,7 @@ namespace synoVio.OfficerAPI
     internal delegate void OnAPIMaxDevicesPerUserChangedHandler(eMaxDevicesForUserChangeResult _result, int _requestId);
     /// <summary>
     /// The user data pointer refers to native memory for an eUserData; read it during the callback,
-    /// because the shown code gives no later lifetime.
+    /// because nothing keeps it valid after the callback returns.
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
     internal delegate void OnAPIUserInfoGotHandler(eUserInfoLoadResult _result, int _requestId, System.IntPtr _userData);

@@ -429,8 +429,8 @@ namespace synoVio.ViewModel
                     // until the next edit or ClearState.
                     HideResultAfterTime();
                     // The fields are cleared after the result is set. Clearing the fields calls
-                    // ClearState, which collapses the result text, and line 390 makes it visible
-                    // again afterwards.
+                    // ClearState, which collapses the result text, and the line after the switch
+                    // makes it visible again.
                     ClearPassword();
                     break;
                 case eOfficerPasswordChangeResult.FAIL_OFFICER_SESSION_TIMED_OUT:

@@ -493,7 +493,7 @@ namespace synoVio.ViewModel
                     // Only success hides itself after a delay. Failures stay until the next edit.
                     HideResultAfterTime();
                     // Clearing the passwords calls ClearState, which collapses the result text.
-                    // Line 877 makes it visible again afterwards.
+                    // The line after the switch makes it visible again.
                     ClearPassword();
                     break;
                 case eUserPasswordChangeResult.FAIL_USER_NOT_FOUND:
