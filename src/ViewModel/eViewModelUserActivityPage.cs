@@ -189,55 +189,50 @@ namespace synoVio.ViewModel
         {
             List<Predicate<eViewModelEvent>> predicates = new List<Predicate<eViewModelEvent>>();
 
-            using (IEnumerator<eViewModelFilterOptionItem> enumerator = FilterDataContext.FilterOptions.GetEnumerator())
+            foreach (eViewModelFilterOptionItem option in FilterDataContext.FilterOptions)
             {
-                while (enumerator.MoveNext())
+                predicates.Add(p =>
                 {
-                    eViewModelFilterOptionItem option = enumerator.Current;
+                    string data = null;
 
-                    predicates.Add(p =>
+                    switch (option.SelectedOption.Option)
                     {
-                        string data = null;
+                        case eFilterOption.EVENT_NAME:
 
-                        switch (option.SelectedOption.Option)
-                        {
-                            case eFilterOption.EVENT_NAME:
+                            data = eLocalizationService.GetInstance().GetValueById(p.EventTypeUid);
 
-                                data = eLocalizationService.GetInstance().GetValueById(p.EventTypeUid);
+                            break;
+                        case eFilterOption.USER_ACCOUNT:
 
-                                break;
-                            case eFilterOption.USER_ACCOUNT:
+                            data = p.User.Email;
 
-                                data = p.User.Email;
+                            break;
+                        case eFilterOption.DEVICE_ID:
 
-                                break;
-                            case eFilterOption.DEVICE_ID:
+                            data = p.DeviceId;
 
-                                data = p.DeviceId;
+                            break;
+                        case eFilterOption.OS:
 
-                                break;
-                            case eFilterOption.OS:
+                            data = p.OS;
 
-                                data = p.OS;
+                            if (IsAssertFilterOption(data, option.Value))
+                            {
+                                return true;
+                            }
 
-                                if (IsAssertFilterOption(data, option.Value))
-                                {
-                                    return true;
-                                }
+                            data = eLocalizationService.GetInstance().GetValueById(p.DeviceTypeUid);
 
-                                data = eLocalizationService.GetInstance().GetValueById(p.DeviceTypeUid);
+                            break;
+                        case eFilterOption.IP:
 
-                                break;
-                            case eFilterOption.IP:
+                            data = p.IP;
 
-                                data = p.IP;
+                            break;
+                    }
 
-                                break;
-                        }
-
-                        return IsAssertFilterOption(data, option.Value);
-                    });
-                }
+                    return IsAssertFilterOption(data, option.Value);
+                });
             }
 
             EventsView.Filter = new Predicate<object>(obj =>
