@@ -396,7 +396,7 @@ namespace synoVio.ViewModel
             {
                 case eUsersActivityLoadState.LOADING_NEXT_BATCH:
 
-                    LoadRate = totalEventsCount == 0 ? 0 : (uint)((double) Events.Count / (double)totalEventsCount * 100);
+                    LoadRate = totalEventsCount == 0 ? 0 : (uint)((double)Events.Count / totalEventsCount * 100);
 
                     break;
                 case eUsersActivityLoadState.LOADED:
