@@ -132,7 +132,8 @@ namespace synoVio.Utils
                 Description = Field(eEventField.DESCRIPTION),
                 User = new eViewModelUser(Field(eEventField.EMAIL))
             };
-            result.EventType = int.TryParse(Field(eEventField.EVENT_ID), out int eventId) && eventId >= 0 && eventId <= 11
+            result.EventType = int.TryParse(Field(eEventField.EVENT_ID), out int eventId)
+                && eventId >= (int)eOfficerAPI_EventId.REGISTER_STARTED && eventId <= (int)eOfficerAPI_EventId.DEVICE_DELETED
                 ? (eOfficerAPI_EventId)eventId : eOfficerAPI_EventId.UNDEFINED;
             if (int.TryParse(Field(eEventField.DEVICE_TYPE), out int deviceType))
             {

@@ -193,11 +193,11 @@ namespace synoVio.ViewModel.Pages.UserEventsPage
 
         private void RefreshEventTypeUid()
         {
-            // Values 0 to 11 form a key by appending the enum name, for example a value named
-            // LOGIN gives USERS_ACTIVITY_PAGE_EVENT_TYPE_LOGIN; anything outside that range gets
-            // the invalid-type key.
-            if ((int)EventType >= 0
-                && (int)EventType <= 11)
+            // The event kinds, REGISTER_STARTED to DEVICE_DELETED, form a key by appending the enum
+            // name, for example LOGIN gives USERS_ACTIVITY_PAGE_EVENT_TYPE_LOGIN; anything outside
+            // that range gets the invalid-type key.
+            if (EventType >= eOfficerAPI_EventId.REGISTER_STARTED
+                && EventType <= eOfficerAPI_EventId.DEVICE_DELETED)
             {
                 // Relies on a resource entry existing for each enum name in that range; a renamed
                 // enum member yields a key with no entry.
