@@ -122,7 +122,7 @@ namespace synoVio
             // CodeBase is a URI, so LocalPath turns it into a file path before the folder is
             // taken.
             var uri = new Uri(Assembly.GetExecutingAssembly().CodeBase);
-            var path = Path.GetDirectoryName(uri.LocalPath.ToString());
+            var path = Path.GetDirectoryName(uri.LocalPath);
             var localizaionService = eLocalizationService.GetInstance();
             localizaionService.SubstituteText = "*^#%#@";
             localizaionService.SetConfigPath(path + @"\app.conf");

@@ -15,7 +15,7 @@ namespace synoVio.Converters
         public object Convert(object _value, Type _targetType, object _parameter, System.Globalization.CultureInfo _culture)
         {
             // The unboxing cast throws if the binding supplies null or a value of another type.
-            if (((eStateSet)_value == eStateSet.ERROR))
+            if ((eStateSet)_value == eStateSet.ERROR)
             {
                 return Visibility.Visible;
             }
