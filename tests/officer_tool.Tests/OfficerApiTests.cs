@@ -106,10 +106,12 @@ event|1800000000|2|bob@acme.test|dev-b1|Bob phone|1|Android|192.0.2.11|later";
                 session.Api.OnSessionTimeEndChanged += e => end = e;
                 session.Api.OnSessionTimeExpired += () => expired = true;
 
+                // The end is in whole seconds, so it is bounded in whole seconds from the time of the call.
+                ulong called = eTimeUtils.ConvertToUnixTimestamp(DateTime.UtcNow);
                 session.Api.OnUiActivity();
 
                 Assert.True(session.Pump(() => end != null));
-                Assert.InRange(eTimeUtils.ConvertFromUnixTimestamp(end.Value), DateTime.UtcNow.AddSeconds(1), DateTime.UtcNow.AddSeconds(3));
+                Assert.InRange(end.Value, called + 1, called + 3);
                 Assert.True(session.Pump(() => expired));
                 Assert.False(session.Api.LoadUsers());
             }
